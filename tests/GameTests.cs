@@ -61,6 +61,7 @@ public class GameTests
         Play("", "press 0", "ball 0 0 10", "ball 0 0 0", "ball 0 -40 0", "ball 0 0 20");
         Assert.Equal(0.7f, Object.FindObjectsOfType<Ball>()[0].GetComponent<AudioSource>().pitch, 4);
         Assert.Equal("3", Part(Play("ball 0 0 -30"), "score"));
+        Assert.Equal("4", Part(Play("ball 0 0 -30"), "score"));
     }
 
     [Fact]
@@ -127,12 +128,9 @@ public class GameTests
     [Fact]
     public void ColoursBlendFromOneLevelToTheNext()
     {
-        string status = Play("frame 30");
-        Assert.Equal("0.50,0.00,0.00 | light 0.50,1.00,1.00", Part(status, "bg") + " | light " + Part(status, "light"));
-        status = Play("frame 20");
-        Assert.Equal("0.50,0.00,0.50 | light 0.50,1.00,0.50", Part(status, "bg") + " | light " + Part(status, "light"));
-        status = Play("frame 20");
-        Assert.Equal("0.00,0.00,0.50 | light 1.00,1.00,0.50", Part(status, "bg") + " | light " + Part(status, "light"));
+        Assert.Contains("bg 0.50,0.00,0.00 | light 0.50,1.00,1.00", Play("frame 30"));
+        Assert.Contains("bg 0.50,0.00,0.50 | light 0.50,1.00,0.50", Play("frame 20"));
+        Assert.Contains("bg 0.00,0.00,0.50 | light 1.00,1.00,0.50", Play("frame 20"));
     }
 
     private class Step : State<List<string>>
