@@ -146,6 +146,7 @@ namespace Dalmevan
         {
             //Can't afford
             if (m_score < data.Cost) { return; }
+            if (data.IsObject && data.IsPlaced && m_placingObject) { return; }
             m_score -= data.Cost;
             
             if(data.IsObject)
@@ -153,7 +154,6 @@ namespace Dalmevan
                 //Paddle - requires button click
                 if (data.IsPlaced)
                 {
-                    if (m_placingObject) { return; }
                     m_placingObject = true;
                     m_objectBeingPlaced = Instantiate(data.Object, transform);
                     return;

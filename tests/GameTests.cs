@@ -93,7 +93,7 @@ public class GameTests
         Assert.Equal("0,20 0,20", Part(status, "balls"));
         Assert.Equal("", Part(status, "buttons"));
         Assert.Equal("4", Part(Play("key S", "key S", "press 0"), "pegs"));
-        Assert.Equal("15", Part(Play("press 1"), "score"));
+        Assert.Equal("15", Part(Play("press 1", "press 0"), "score"));
         Peg peg = Object.FindObjectsOfType<Peg>().Last();
         Play("click 50 0");
         Assert.Equal(50f, peg.transform.position.x);
