@@ -37,6 +37,7 @@ namespace Dalmevan
 
                     m_currentState = transition.NextState;
                     m_currentState.Enter(m_owner);
+                    break;
                 }
             }
 
