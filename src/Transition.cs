@@ -10,7 +10,7 @@ namespace Dalmevan
         public Transition(State<T> nextState, Func<bool> condition)
         {
             NextState = nextState;
-            Condition += condition;
+            Condition = condition;
         }
     }
 }
