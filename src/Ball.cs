@@ -27,7 +27,7 @@ namespace Dalmevan
 
         public void Init(System.Action<Ball, int> callback)
         {
-            m_onPointZoneEntered = new OnPointZoneEntered(callback.Invoke);
+            m_onPointZoneEntered = callback.Invoke;
         }
 
         void OnCollisionEnter2D(Collision2D other)
